@@ -73,7 +73,7 @@ namespace pellenix.publisher.plugins
             try
             {
                 //es steht einem frei wohin man das log schriebt, solange das entwickler oder betriebspersonal weiß wo man nach fehlern suchen soll ;-)
-                String logpath = @"C:\temp\PreScriptTestvb.log";
+                String logpath = Path.Combine(Path.GetTempPath(), "PreScriptTestvb.log");
 
                 if (!(File.Exists(logpath)))
                 {
