@@ -183,7 +183,7 @@ namespace pellenix.publisher.plugins
             foreach (XElement xelExtern in externs)
             {
                 XAttribute xatClass = xelExtern.Safe((x) => x.Element(m_pc + "assembly")).Safe((x) => x.Attribute("class"));
-                if (xatClass != null && xatClass.Value.ToString().Equals(@"pellenix.publisher.plugins.PreScriptSampleScript"))
+                if (xatClass != null && xatClass.Value.Equals(@"pellenix.publisher.plugins.PreScriptSampleScript"))
                 {
                     xelActionOptions = xelExtern.Safe((x) => x.Element(m_pc + "options"));
                     break;
