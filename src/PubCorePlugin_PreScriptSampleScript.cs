@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml.Linq;
 using System.IO;
 using pellenix.publisher.system;
@@ -179,8 +178,7 @@ namespace pellenix.publisher.plugins
             }
 
             XElement xelActionOptions = null;
-            List<XElement> externs = xelActions.Safe((x) => x.Elements(m_pc + "extern")).ToList();
-            foreach (XElement xelExtern in externs)
+            foreach (XElement xelExtern in xelActions.Safe((x) => x.Elements(m_pc + "extern")))
             {
                 XAttribute xatClass = xelExtern.Safe((x) => x.Element(m_pc + "assembly")).Safe((x) => x.Attribute("class"));
                 if (xatClass != null && xatClass.Value.Equals(@"pellenix.publisher.plugins.PreScriptSampleScript"))
@@ -198,8 +196,7 @@ namespace pellenix.publisher.plugins
             m_parameters.Clear();
             m_commandline = string.Empty;
 
-            List<XElement> xelOption = m_options.Elements(m_pc + "option").ToList();
-            foreach (XElement option in xelOption)
+            foreach (XElement option in m_options.Elements(m_pc + "option"))
             {
                 if (!string.IsNullOrWhiteSpace(option.Attribute("key").Value))
                 {
